@@ -53,6 +53,8 @@ public class UI : MonoBehaviour {
 	// File browser variables
 	static DirectoryInfo dir;
 	static List<DirectoryInfo> paths;
+	static DirectoryInfo[] folders;
+	static FileInfo[] files;
 	static List<float> sizes;
 	static float pathbuttonslength;
 	static bool driveletter = false;
@@ -466,35 +468,59 @@ public class UI : MonoBehaviour {
 			}
 			GUI.EndGroup();
 		} 
-		// file browser (not in use)
+		// file browser
 		else if (mode==2) {
 			GUI.BeginGroup(new Rect(0,25,600,400));
 			GUI.Box(new Rect(0,0,600,400),string.Empty);	
-			if (filewindowmode==0) GUI.Label(new Rect(0,0,600,20),FWimageload,GUI.skin.textField);
+			GUI.Label(new Rect(0,0,600,20),FWimageload,GUI.skin.textField);
 			vFWbar = GUI.BeginScrollView(new Rect(0,25,300,45),vFWbar,new Rect(0,0,pathbuttonslength,20));
 			
-			if (GUI.Button(new Rect(0,0,sizes[0],20),dir.Root.Name)) { }
+			if (GUI.Button(new Rect(0,0,sizes[0],20),dir.Root.Name)) OpenFolder(dir.Root);
+			float barx = sizes[0];
+			for (int i=1; i<paths.Count; barx+=sizes[i++]) if (GUI.Button(new Rect(barx,0,sizes[i],20),paths[i].Name)) OpenFolder(paths[i]);
 			
 			GUI.EndScrollView();
 			
 			GUI.Box(new Rect(0,70,300,305),string.Empty);			
-			GUI.BeginScrollView(new Rect(0,70,300,305),vFWdir,new Rect(0,0,275,305));	
-			
+			vFWdir = GUI.BeginScrollView(new Rect(0,70,300,305),vFWdir,new Rect(0,0,275,20*folders.Length));	
+			for (int i=0; i<folders.Length; i++) if (GUI.Button(new Rect(0,20*i,275,20),folders[i].Name)) OpenFolder(folders[i]);
 			GUI.EndScrollView();
 			
 			GUI.Box(new Rect(300,25,300,350),string.Empty);
-			GUI.BeginScrollView(new Rect(300,25,300,350),vFWfile,new Rect(0,0,275,350));
-			
+			vFWfile = GUI.BeginScrollView(new Rect(300,25,300,350),vFWfile,new Rect(0,0,275,20*files.Length));
+			for (int i=0; i<files.Length; i++) if (GUI.Button(new Rect(0,20*i,275,20),files[i].Name)) FWimageload = files[i].FullName;
 			GUI.EndScrollView();
 			
 			if (GUI.Button(new Rect(0,375,60,25),"Cancel")) mode = filewindowmode;
-			if (GUI.Button(new Rect(65,375,60,25),"Load")) mode = filewindowmode;			
+			// Load hands the chosen path back to the path field of the panel that opened the browser.
+			if (GUI.Button(new Rect(65,375,60,25),"Load")) {
+				mode = filewindowmode;
+				if (mode==1) imageloadpath = FWimageload;
+				else if (mode==3) maploadpath = FWimageload;
+				else if (mode==4) imagesavepath = FWimageload;
+				else if (mode==5) mapsavepath = FWimageload;
+				else if (mode==6) surfloadpath = FWimageload;
+				else if (mode==7) surfsavepath = FWimageload;
+			}
 			
 			GUI.EndGroup();
 		}
 	}
 	
+	/// <summary>
+	/// Opens the file browser (mode 2) on the path of the panel that called it, which Cancel and Load
+	/// return to.
+	/// </summary>
 	void SwitchToFileWindow () {
+		filewindowmode = mode;
+		FWimageload = new string[]{null,imageloadpath,null,maploadpath,imagesavepath,mapsavepath,surfloadpath,surfsavepath}[mode];
+		BuildFileWindow();
+		mode = 2;
+	}
+	
+	void OpenFolder (DirectoryInfo folder) {
+		FWimageload = folder.FullName;
+		BuildFileWindow();
 	}
 	
 	/// <summary>
@@ -529,12 +555,15 @@ public class UI : MonoBehaviour {
 		}
 		
 		dir = new DirectoryInfo(path);
+		folders = dir.GetDirectories();
+		files = dir.GetFiles();
 		DirectoryInfo root = dir.Root;
 		tempsize = GUI.skin.button.CalcSize(new GUIContent(root.Name)).x;
 		pathbuttonslength = tempsize;
 		paths.Insert(0,root);
 		sizes.Insert(0,tempsize);
 		
+		if (dir.Parent==null) return;	// dir is the root, which stands on the bar alone
 		tempsize = GUI.skin.button.CalcSize(new GUIContent(dir.Name)).x;
 		pathbuttonslength += tempsize;
 		paths.Insert(1,dir);

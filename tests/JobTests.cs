@@ -100,9 +100,7 @@ public class JobTests : IDisposable {
 	public void SaveImageWritesTheHeightmapsGreys () {
 		LoadImage(Png("in.png", 4, 3));
 		Run("click Save image", "type " + InData("out.png"), "click SAVE");
-		Texture2D saved = new Texture2D(1, 1), given = new Texture2D(1, 1);
-		saved.LoadImage(File.ReadAllBytes(InData("out.png")));
-		given.LoadImage(File.ReadAllBytes(InData("in.png")));
+		Texture2D saved = Importer.LoadTexture(InData("out.png")), given = Importer.LoadTexture(InData("in.png"));
 		Assert.Equal(4, saved.width);
 		for (int x = 0; x < 4; x++) for (int y = 0; y < 3; y++) Assert.Equal(given.GetPixel(x,y).r, saved.GetPixel(x,y).r, 3);
 	}
@@ -133,8 +131,7 @@ public class JobTests : IDisposable {
 		LoadImage(Png("in.png", 4, 3));
 		LoadSurf(Surf4x3());
 		Run("click Save surf", "type " + InData("surf.png"), "click SAVE");
-		Texture2D saved = new Texture2D(1, 1);
-		saved.LoadImage(File.ReadAllBytes(InData("surf.png")));
+		Texture2D saved = Importer.LoadTexture(InData("surf.png"));
 		Assert.Equal((3, 240/255f), (saved.height, saved.GetPixel(3, 1).r));	// 11, the recharge seam
 	}
 

@@ -240,7 +240,7 @@ public class UI : MonoBehaviour {
 			else if (surfdisplaymode==2)	GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.surftexture ?? new Texture2D(1,1),ScaleMode.ScaleToFit);
 			
 			// Click/drag detection on heightmap area repositions viewer
-			if (GUI.RepeatButton( new Rect(Screen.width-303,3,300,300),string.Empty,GUI.skin.label) ) {
+			if (GUI.RepeatButton( new Rect(Screen.width-303,3,300,300),string.Empty,GUI.skin.label) && Map.heightarray!=null) {
 				// Maps the click to -1..1 across the 300px panel, left to right. Example: a click
 				// 3px from the left edge gives (Screen.width-303 - Screen.width + 153)/150 = -1,
 				// the panel centre gives 0, and the right edge gives +1.
@@ -250,8 +250,8 @@ public class UI : MonoBehaviour {
 				// the world.
 				float yclick = ((Mathf.Clamp(Screen.height-Input.mousePosition.y,3,303))-153)/-150;
 				// The longer side of the heightmap sets the scale, so a ScaleToFit preview maps
-				// the same way whatever its aspect ratio. Reading heightarray here relies on this
-				// panel being clickable only while a heightmap is loaded.
+				// the same way whatever its aspect ratio. With no heightmap loaded, a click does
+				// nothing.
 				float maxdim = Mathf.Max(Map.heightarray.GetLength(1),Map.heightarray.GetLength(0));
 				// At 0.05 world units per cell, an edge click on a 200-cell map moves the viewer
 				// 0.05*200*1 = 10 units from the centre.

@@ -189,6 +189,8 @@ public class JobTests : IDisposable {
 
 	[Fact]
 	public void AClickOnThePreviewMovesTheViewerOverThatPoint () {
+		Run("click 1020 4");
+		Assert.Equal("(0.00, 0.00, 0.00)", ui.viewer.transform.position.ToString());
 		LoadImage(Png("in.png", 4, 3));
 		Run("click 1020 4");
 		Assert.Equal("(0.20, 0.50, 0.20)", ui.viewer.transform.position.ToString());

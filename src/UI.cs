@@ -40,6 +40,7 @@ public class UI : MonoBehaviour {
 	static string[] matSelector2 = new string[]{"1","2","3"};
 	static int surfdisplaymode = 0;
 	static string[] surfmodes = new string[]{"Height","Surf","Texture"};
+	Texture2D blank;	// shown in the preview while it has nothing to show
 
 	static GUIStyle newtype;
 	GameObject maincamera {
@@ -90,6 +91,7 @@ public class UI : MonoBehaviour {
 		Importer.LoadSurfDefs(Application.dataPath+"/surfdefs.ini");
 		Importer.LoadSurfTextures(Application.dataPath+"/surftextures.ini");
 		LoadSettings();
+		blank = new Texture2D(1,1);
 	}
 	
 	void Update () { 
@@ -235,9 +237,9 @@ public class UI : MonoBehaviour {
 			}
 			
 			// Draw 300x300 displays for heightmap, surfmap, and generated texture
-			if (surfdisplaymode==0)	GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.heightmap ?? new Texture2D(1,1),ScaleMode.ScaleToFit);
-			else if (surfdisplaymode==1) GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.surfmap ?? new Texture2D(1,1),ScaleMode.ScaleToFit);
-			else if (surfdisplaymode==2)	GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.surftexture ?? new Texture2D(1,1),ScaleMode.ScaleToFit);
+			if (surfdisplaymode==0)	GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.heightmap ?? blank,ScaleMode.ScaleToFit);
+			else if (surfdisplaymode==1) GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.surfmap ?? blank,ScaleMode.ScaleToFit);
+			else if (surfdisplaymode==2)	GUI.DrawTexture(new Rect(Screen.width-303,3,300,300),Map.surftexture ?? blank,ScaleMode.ScaleToFit);
 			
 			// Click/drag detection on heightmap area repositions viewer
 			if (GUI.RepeatButton( new Rect(Screen.width-303,3,300,300),string.Empty,GUI.skin.label) && Map.heightarray!=null) {

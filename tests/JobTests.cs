@@ -63,6 +63,9 @@ public class JobTests : IDisposable {
 	public void StartWritesTheDefaultSettingsAndDrawsTheStartScreen () {
 		Run("");
 		foreach (string text in new[]{ "no heightmap loaded", "Load image", "Load map", "?" }) Assert.NotNull(Drawn(text));
+		Texture2D blank = Preview();
+		Run("");
+		Assert.Same(blank, Preview());
 		foreach (string ini in new[]{ "surfdefs.ini", "surftextures.ini" }) {
 			string[] codes = File.ReadAllLines(InData(ini)).Select(l => l.Split('=')[0]).ToArray();
 			Assert.Equal(new[]{ "0", "1", "2", "3", "4", "5", "6", "8", "9", "10", "11" }, codes);

@@ -132,12 +132,12 @@ public class UI : MonoBehaviour {
 		pathSS = Application.dataPath+"/Surf.map";	// default surf save path
 		if (File.Exists(Application.dataPath+"/settings.ini")) {
 			using (FileStream fs = File.OpenRead(Application.dataPath+"/settings.ini")) {
-				using (StreamReader sw = new StreamReader(fs)) {
+				using (StreamReader sr = new StreamReader(fs)) {
 					string ln = string.Empty;
 					// Each line is split on '=', and only the six known keys are stored. Unknown
 					// keys are ignored, as are lines without '='.
-					while (sw.Peek() != -1) {
-						ln = sw.ReadLine();
+					while (sr.Peek() != -1) {
+						ln = sr.ReadLine();
 						string[] b = ln.Split(new char[]{'='});
 						switch (b[0]) {
 							case "imagesavepath":

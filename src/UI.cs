@@ -42,7 +42,7 @@ public class UI : MonoBehaviour {
 	static string[] surfmodes = new string[]{"Height","Surf","Texture"};
 	Texture2D blank;	// shown in the preview while it has nothing to show
 
-	static GUIStyle newtype;
+	static GUIStyle redlabel;
 	GameObject maincamera {
 		get{ return viewer.GetComponentInChildren<Camera>().gameObject; }
 	}
@@ -447,9 +447,9 @@ public class UI : MonoBehaviour {
 						mode = 0;
 					}
 				} else {
-					newtype = new GUIStyle(GUI.skin.label);
-					newtype.normal.textColor = Color.red;
-					GUI.Label(new Rect(0,350,200,25),"Map dimensions do not match!",newtype);
+					redlabel = new GUIStyle(GUI.skin.label);
+					redlabel.normal.textColor = Color.red;
+					GUI.Label(new Rect(0,350,200,25),"Map dimensions do not match!",redlabel);
 				}
 			}else{
 				GUI.Label(new Rect(0,25,300,50),"No surf map loaded.\r\nPress '->' to load from path.");

@@ -17,7 +17,7 @@ public class UI : MonoBehaviour {
 	public static int filewindowmode = 0;
 
 	public static string imageloadpath;
-	public static string FWimageload;
+	public static string FWpath;
 	public static string imagesavepath;
 	public static string maploadpath;
 	public static string mapsavepath;
@@ -474,7 +474,7 @@ public class UI : MonoBehaviour {
 		else if (mode==2) {
 			GUI.BeginGroup(new Rect(0,25,600,400));
 			GUI.Box(new Rect(0,0,600,400),string.Empty);	
-			GUI.Label(new Rect(0,0,600,20),FWimageload,GUI.skin.textField);
+			GUI.Label(new Rect(0,0,600,20),FWpath,GUI.skin.textField);
 			vFWbar = GUI.BeginScrollView(new Rect(0,25,300,45),vFWbar,new Rect(0,0,pathbuttonslength,20));
 			
 			if (GUI.Button(new Rect(0,0,sizes[0],20),dir.Root.Name)) OpenFolder(dir.Root);
@@ -490,19 +490,19 @@ public class UI : MonoBehaviour {
 			
 			GUI.Box(new Rect(300,25,300,350),string.Empty);
 			vFWfile = GUI.BeginScrollView(new Rect(300,25,300,350),vFWfile,new Rect(0,0,275,20*files.Length));
-			for (int i=0; i<files.Length; i++) if (GUI.Button(new Rect(0,20*i,275,20),files[i].Name)) FWimageload = files[i].FullName;
+			for (int i=0; i<files.Length; i++) if (GUI.Button(new Rect(0,20*i,275,20),files[i].Name)) FWpath = files[i].FullName;
 			GUI.EndScrollView();
 			
 			if (GUI.Button(new Rect(0,375,60,25),"Cancel")) mode = filewindowmode;
 			// Load hands the chosen path back to the path field of the panel that opened the browser.
 			if (GUI.Button(new Rect(65,375,60,25),"Load")) {
 				mode = filewindowmode;
-				if (mode==1) imageloadpath = FWimageload;
-				else if (mode==3) maploadpath = FWimageload;
-				else if (mode==4) imagesavepath = FWimageload;
-				else if (mode==5) mapsavepath = FWimageload;
-				else if (mode==6) surfloadpath = FWimageload;
-				else if (mode==7) surfsavepath = FWimageload;
+				if (mode==1) imageloadpath = FWpath;
+				else if (mode==3) maploadpath = FWpath;
+				else if (mode==4) imagesavepath = FWpath;
+				else if (mode==5) mapsavepath = FWpath;
+				else if (mode==6) surfloadpath = FWpath;
+				else if (mode==7) surfsavepath = FWpath;
 			}
 			
 			GUI.EndGroup();
@@ -515,13 +515,13 @@ public class UI : MonoBehaviour {
 	/// </summary>
 	void SwitchToFileWindow () {
 		filewindowmode = mode;
-		FWimageload = new string[]{null,imageloadpath,null,maploadpath,imagesavepath,mapsavepath,surfloadpath,surfsavepath}[mode];
+		FWpath = new string[]{null,imageloadpath,null,maploadpath,imagesavepath,mapsavepath,surfloadpath,surfsavepath}[mode];
 		BuildFileWindow();
 		mode = 2;
 	}
 	
 	void OpenFolder (DirectoryInfo folder) {
-		FWimageload = folder.FullName;
+		FWpath = folder.FullName;
 		BuildFileWindow();
 	}
 	
@@ -536,11 +536,11 @@ public class UI : MonoBehaviour {
 		string path;
 		
 		// A null directory name means the input is a root such as a drive, so it is used as it is.
-		if (Path.GetDirectoryName( FWimageload )==null) {
-			path = FWimageload;
+		if (Path.GetDirectoryName( FWpath )==null) {
+			path = FWpath;
 			driveletter = true;
-		} else if (FWimageload.EndsWith("/")||FWimageload.EndsWith("\\")) path = FWimageload.Substring(0,FWimageload.Length-1);
-		else path = FWimageload;
+		} else if (FWpath.EndsWith("/")||FWpath.EndsWith("\\")) path = FWpath.Substring(0,FWpath.Length-1);
+		else path = FWpath;
 		
 		paths = new List<DirectoryInfo>();
 		sizes = new List<float>();

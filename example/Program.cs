@@ -26,7 +26,7 @@ public static class Program {
 		terrain.AddComponent<MeshRenderer>().enabled = false;
 		DisplayMesh mesh = terrain.AddComponent<DisplayMesh>();
 		mesh.materials = new Material[5];
-		for (int i = 0; i < 5; i++) mesh.materials[i] = new Material();	// blank placeholders
+		for (int i = 0; i < mesh.materials.Length; i++) mesh.materials[i] = new Material();	// blank placeholders
 
 		UI ui = new GameObject().AddComponent<UI>();
 		ui.mesh = mesh;

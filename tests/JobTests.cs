@@ -1,5 +1,6 @@
-// One short test a job of shared/JOBS.md, each driving UI through the example's scene and frames, as the
-// start does. UI and Map keep their state in statics, so every test starts them afresh in a new folder.
+// One short test for each thing that the tool does, each driving UI through the example's scene and
+// frames, as the start does. UI and Map keep their state in statics, so every test starts them afresh in
+// a new folder.
 using System;
 using System.IO;
 using System.Linq;
@@ -43,7 +44,7 @@ public class JobTests : IDisposable {
 		return InData(name);
 	}
 
-	// A .map file as JOBS.md gives it, its words row by row from the top.
+	// A .map file, its words row by row from the top.
 	string MapFile (string name, int w, int h, Func<int,int,int> word) {
 		using (BinaryWriter bw = new BinaryWriter(File.Create(InData(name)))) {
 			bw.Write(Encoding.ASCII.GetBytes("MAP "));
